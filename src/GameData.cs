@@ -1,0 +1,6 @@
+namespace Simpler.Tenpin.Integration.League
+{
+    public class GameData
+    {
+    }
+}

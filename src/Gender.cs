@@ -1,0 +1,8 @@
+namespace Simpler.Tenpin.Integration
+{
+    public enum Gender
+    {
+        Male,
+        Female
+    }
+}
