@@ -12,6 +12,7 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
     /// </summary>
     static class Dbf
     {
+        public const string BOWLERS = "SURNAME:C20 CHRISTIAN:C20 TEAM:C3 PHONE:C12 SEX:C1 AVERAGE:N3 COMMON:C10 BIRTHDATE:D8 ADDRESS1:C30 ADDRESS2:C20 ADDRESS3:C10 PCODE:C4 JOINDATE:C8 CARRYAVE:N3 CARRYGAMES:N3 GAMES:N3 PINS:N6 HHG:N3 HSG:N3 HHS:N4 HSS:N4";
         public const string LEAGUES = "CODE:C4 TITLE:C30 START_TIME:C5 GAMES:N2 LINEUP:N2";
 
         /// <summary>
@@ -23,7 +24,7 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
             Write(Path.Combine(folder, "dates." + code), "DATE:D8 ROUND:N2",
                 new object[] { new DateTime(2026, 2, 2), 1 }, new object[] { new DateTime(2026, 2, 9), 1 }, new object[] { new DateTime(2026, 2, 16), 2 }, new object[0]);
             Write(Path.Combine(folder, "teams." + code), "TITLE:C20", new object[] { "M1" }, new object[] { "F1" });
-            Write(Path.Combine(folder, "bowlers." + code), "SURNAME:C20 CHRISTIAN:C20 TEAM:C3 PHONE:C12 SEX:C1 AVERAGE:N3 COMMON:C10 BIRTHDATE:D8 ADDRESS1:C30 ADDRESS2:C20 ADDRESS3:C10 PCODE:C4 JOINDATE:C8 CARRYAVE:N3 CARRYGAMES:N3 GAMES:N3 PINS:N6 HHG:N3 HSG:N3 HHS:N4 HSS:N4",
+            Write(Path.Combine(folder, "bowlers." + code), BOWLERS,
                 new object[] { "", "", "1", "M1.1", "M", 150 }, new object[] { "", "", "1", "M1.2", "M", 160 }, new object[] { "", "", "2", "F1.1", "F", 140 });
             Write(Path.Combine(folder, "scores." + code), "BOWLER:C5 WEEK:N2 SCORE1:N3 SCORE2:N3 SCORE3:N3 SCORE4:N3 SCORE5:N3 SCORE6:N3",
                 new object[] { "    1", 1, 150, 160, 170 }, new object[] { "2", 2, 180 }, new object[] { "    3", 9, 100 });
