@@ -17,7 +17,7 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
 
         /// <summary>
         /// A league's four files, named as the scoring system names them: two teams with placeholder
-        /// titles, three bowlers with placeholder phones, their scores for three dated weeks and one blank.
+        /// titles, three bowlers with placeholder phones (one TEAM right-aligned), their scores for three dated weeks and one blank.
         /// </summary>
         public static void WriteLeague(string folder, string code)
         {
@@ -25,7 +25,7 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
                 new object[] { new DateTime(2026, 2, 2), 1 }, new object[] { new DateTime(2026, 2, 9), 1 }, new object[] { new DateTime(2026, 2, 16), 2 }, new object[0]);
             Write(Path.Combine(folder, "teams." + code), "TITLE:C20", new object[] { "M1" }, new object[] { "F1" });
             Write(Path.Combine(folder, "bowlers." + code), BOWLERS,
-                new object[] { "", "", "1", "M1.1", "M", 150 }, new object[] { "", "", "1", "M1.2", "M", 160 }, new object[] { "", "", "2", "F1.1", "F", 140 });
+                new object[] { "", "", "1", "M1.1", "M", 150 }, new object[] { "", "", "1", "M1.2", "M", 160 }, new object[] { "", "", "  2", "F1.1", "F", 140 });
             Write(Path.Combine(folder, "scores." + code), "BOWLER:C5 WEEK:N2 SCORE1:N3 SCORE2:N3 SCORE3:N3 SCORE4:N3 SCORE5:N3 SCORE6:N3",
                 new object[] { "    1", 1, 150, 160, 170 }, new object[] { "2", 2, 180 }, new object[] { "    3", 9, 100 });
         }
