@@ -51,7 +51,7 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
             }
             Assert.Throws<PathNotFoundException>(() => new ComScoreExtractor());
         }
-    
+
         [Fact]
         public void ReadsOneLeague()
         {
@@ -79,22 +79,23 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
                 Assert.Throws<ArgumentException>(() => extractor.GetLeague("XYZ"));
             }
         }
-    
+
         [Fact]
         public void ReadsTheGameFrames()
         {
             var folder = NewFolder();
             var temp = folder.Replace("BOWLDBF", "TEMP");
+            const string AUDIT = "CODE:C4 TITLE:C20 BLOCK:N2 RES_TIME:C5";
             Dbf.Write(Path.Combine(temp, "BOWLING.MON"), "LINK:N4 PLAYER:N2", new object[] { 10, 1 }, new object[] { 10, 2 }, new object[] { 11, 1 });
             Dbf.Write(Path.Combine(temp, "BOWLING.TUE"), "LINK:N4 PLAYER:N2", new object[] { 20, 1 });
-            Dbf.Write(Path.Combine(temp, "AUDIT.MON"), "CODE:C4 TITLE:C20 BLOCK:N2 RES_TIME:C5", new object[] { "ABC", "ABC 1", 1, "2" });
+            Dbf.Write(Path.Combine(temp, "AUDIT.MON"), AUDIT, new object[] { "ABC", "ABC 1", 1, "2" });
             // RES_TIME counts the rows of its own day's file.
-            Dbf.Write(Path.Combine(temp, "AUDIT.TUE"), "CODE:C4 TITLE:C20 BLOCK:N2 RES_TIME:C5", new object[] { "DEF", "DEF 1", 1, "1" });
+            Dbf.Write(Path.Combine(temp, "AUDIT.TUE"), AUDIT, new object[] { "DEF", "DEF 1", 1, "1" });
             using (var extractor = new ComScoreExtractor(folder))
             {
                 Assert.Empty(extractor.FetchGameData(new DateTime(2026, 2, 1), new DateTime(2026, 3, 1)));
                 // An index row that points past its day's frames.
-                Dbf.Write(Path.Combine(temp, "AUDIT.TUE"), "CODE:C4 TITLE:C20 BLOCK:N2 RES_TIME:C5", new object[] { "DEF", "DEF 1", 1, "2" });
+                Dbf.Write(Path.Combine(temp, "AUDIT.TUE"), AUDIT, new object[] { "DEF", "DEF 1", 1, "2" });
                 Assert.Throws<InvalidOperationException>(() => extractor.FetchGameData(new DateTime(2026, 2, 1), new DateTime(2026, 3, 1)));
             }
         }

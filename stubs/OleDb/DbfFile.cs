@@ -68,12 +68,17 @@ namespace System.Data.OleDb
 
         public bool Deleted(int record)
         {
-            return data[headerLength + record * recordLength] == '*';
+            return data[Start(record)] == '*';
+        }
+
+        int Start(int record)
+        {
+            return headerLength + record * recordLength;
         }
 
         public object Read(int record, Field field)
         {
-            var text = TEXT.GetString(data, headerLength + record * recordLength + field.Offset, field.Length);
+            var text = TEXT.GetString(data, Start(record) + field.Offset, field.Length);
             if (field.ClrType != typeof(string) && text.Trim().Length == 0) return DBNull.Value;
             switch (field.Type)
             {
@@ -109,7 +114,7 @@ namespace System.Data.OleDb
                     text = Convert.ToString(value, CultureInfo.InvariantCulture).PadRight(field.Length).Substring(0, field.Length);
                     break;
             }
-            TEXT.GetBytes(text, 0, field.Length, data, headerLength + record * recordLength + field.Offset);
+            TEXT.GetBytes(text, 0, field.Length, data, Start(record) + field.Offset);
         }
 
         public void Save()
