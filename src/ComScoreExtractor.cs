@@ -173,13 +173,12 @@ namespace Simpler.Tenpin.Integration.ComScore
         }
 
         /// <summary>
-        /// FirstWeek is never set by ListLeagues, so this filter sees only the default FirstWeek of
-        /// each league.
+        /// ListLeagues leaves FirstWeek unset, so each league's first week is read by GetLeague.
         /// </summary>
         public List<LeagueDetail> ListLeagues(DateTime minStartDate)
         {
             return (from x in ListLeagues()
-                    where x.FirstWeek >= minStartDate
+                    where GetLeague(x.Code).FirstWeek >= minStartDate
                     select x).ToList();
         }
 
@@ -206,7 +205,7 @@ namespace Simpler.Tenpin.Integration.ComScore
             {
                 var fi = new FileInfo(file);
                 // Each extension becomes part of the table name. For example, BOWLING.MON is
-                // copied as frame mon.dbf, so the DAY column becomes " MON" after the upper-casing
+                // copied as FRAMEmon.dbf, so the DAY column becomes "MON" after the upper-casing
                 // and prefix removal below.
                 File.Copy(file, String.Format(@"{0}\{1}", dest, fi.Name.ToLower().Replace("bowling.", "FRAME") + ".dbf"), true);
             }
@@ -215,7 +214,7 @@ namespace Simpler.Tenpin.Integration.ComScore
             foreach (var file in files)
             {
                 var fi = new FileInfo(file);
-                File.Copy(file, String.Format(@"{0}\{1}", dest, fi.Name.ToLower().Replace("audit2.", "FRAME") + ".dbf"), true);
+                File.Copy(file, String.Format(@"{0}\{1}", dest, fi.Name.ToLower().Replace("audit2.", "AUDIT2") + ".dbf"), true);
             }
 
             this.FRAMETABLE = new DataTable();
@@ -307,7 +306,7 @@ namespace Simpler.Tenpin.Integration.ComScore
             dayRow = "";
             rn = 1;
 
-            foreach (var _r in this.FRAMETABLE.Rows.Cast<DataRow>())
+            foreach (var _r in this.FRAMEINDEXER.Rows.Cast<DataRow>())
             {
                 if (dayRow != _r.Field<string>("DAY"))
                 {
@@ -494,6 +493,7 @@ namespace Simpler.Tenpin.Integration.ComScore
                                 sd.Week = 0;
                             }
                         }
+                        scoreReader.Close();
                     }
                     league.Teams.Add(team);
                 }
@@ -513,6 +513,8 @@ namespace Simpler.Tenpin.Integration.ComScore
         private Dictionary<int, GameData> GetFrames(string league, int team, int bowler, int week)
         {
             var leagueDetail = new Dictionary<int, GameData>();
+            // Keys run on across all matching index rows.
+            var g = 1;
 
             var frames = FRAMEINDEXER.AsEnumerable()
                 .Where(myRow => ((team > 0
@@ -528,11 +530,8 @@ namespace Simpler.Tenpin.Integration.ComScore
                 var games = FRAMETABLE.AsEnumerable().Where(gms => gms.Field<string>("DAY") == fr.Field<string>("DAY") && gms.Field<int>("LINK") == firstRow.First().Field<int>("LINK") &&
                     (gms.Field<int>("PLAYER") == bowler || bowler == 0));
 
-                var g = 1;
                 foreach (var gm in games)
                 {
-                    // Keys restart at 1 for each index row. A second matching index row would add
-                    // a duplicate key, which throws.
                     leagueDetail.Add(g, new GameData());
                     g++;
                 }
@@ -551,7 +550,7 @@ namespace Simpler.Tenpin.Integration.ComScore
             var cleaned = data.Trim();
             // pos is 1-based. A position past the end scores 0.
             if (cleaned.Length < pos) return 0;
-            var _x = cleaned.Substring(pos - 1);
+            var _x = cleaned.Substring(pos - 1, 1);
             if (_x == "/") _x = (10 - GetFrameCount(data, (pos - 1))).ToString();
             switch (_x)
             {
@@ -680,7 +679,7 @@ namespace Simpler.Tenpin.Integration.ComScore
         {
             var cleaned = data.Trim();
             if (cleaned.Length < pos) return 0;
-            var _x = cleaned.Substring(pos - 1);
+            var _x = cleaned.Substring(pos - 1, 1);
             switch (_x)
             {
                 case "-":
@@ -769,6 +768,7 @@ namespace Simpler.Tenpin.Integration.ComScore
                             var cmd = conn.CreateCommand();
                             cmd.CommandText = "SELECT * FROM LEAGUES";
                             var rdr = cmd.ExecuteReader();
+                            rdr.Close();
                             rdr = cmd.ExecuteReader();
                             while (rdr.Read())
                             {

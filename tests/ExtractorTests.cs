@@ -21,17 +21,18 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
         {
             var folder = NewFolder();
             Dbf.Write(Path.Combine(folder, "LEAGUES.dbf"), Dbf.LEAGUES, new object[] { "ABC", "Monday Mixed", "19:30", 3, 4 }, new object[] { "", "Blank code" });
+            Dbf.WriteLeague(Path.Combine(folder, "ABC"), "ABC");
             using (var extractor = new ComScoreExtractor(folder))
             {
                 var league = extractor.ListLeagues().Single();
                 Assert.Equal(new object[] { "ABC", "Monday Mixed", new TimeSpan(19, 30, 0), 3, 4 }, new object[] { league.Code, league.Name, league.TimeOfDay, league.Games, league.TeamSize });
-                Assert.Single(extractor.ListLeagues(DateTime.MinValue));
-                Assert.Empty(extractor.ListLeagues(new DateTime(2026, 1, 1)));
+                // The first week of ABC is 2026-02-02.
+                Assert.Single(extractor.ListLeagues(new DateTime(2026, 1, 1)));
+                Assert.Empty(extractor.ListLeagues(new DateTime(2026, 3, 1)));
 
                 // With no readable LEAGUES table, each subfolder is a league.
                 File.Delete(Path.Combine(folder, "LEAGUES.dbf"));
-                Directory.CreateDirectory(Path.Combine(folder, "XYZ"));
-                Assert.Equal("XYZ", extractor.ListLeagues().Single().Name);
+                Assert.Equal("ABC", extractor.ListLeagues().Single().Name);
             }
         }
 
@@ -88,7 +89,10 @@ namespace Simpler.Tenpin.Integration.ComScore.Tests
             const string AUDIT = "CODE:C4 TITLE:C20 BLOCK:N2 RES_TIME:C5";
             Dbf.Write(Path.Combine(temp, "BOWLING.MON"), "LINK:N4 PLAYER:N2", new object[] { 10, 1 }, new object[] { 10, 2 }, new object[] { 11, 1 });
             Dbf.Write(Path.Combine(temp, "BOWLING.TUE"), "LINK:N4 PLAYER:N2", new object[] { 20, 1 });
-            Dbf.Write(Path.Combine(temp, "AUDIT.MON"), AUDIT, new object[] { "ABC", "ABC 1", 1, "2" });
+            // Kept apart from the BOWLING.MON frames.
+            Dbf.Write(Path.Combine(temp, "AUDIT2.MON"), "LINK:N4 PLAYER:N2", new object[] { 30, 1 });
+            // Two index rows for the same league and week.
+            Dbf.Write(Path.Combine(temp, "AUDIT.MON"), AUDIT, new object[] { "ABC", "ABC 1", 1, "2" }, new object[] { "ABC", "ABC 2", 1, "1" });
             // RES_TIME counts the rows of its own day's file.
             Dbf.Write(Path.Combine(temp, "AUDIT.TUE"), AUDIT, new object[] { "DEF", "DEF 1", 1, "1" });
             using (var extractor = new ComScoreExtractor(folder))

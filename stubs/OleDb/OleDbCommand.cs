@@ -21,6 +21,7 @@ namespace System.Data.OleDb
         static readonly Regex UPDATE = new Regex(@"^UPDATE (?<table>\w+) SET (?<set>.+?) WHERE (?<where>.+)$", RegexOptions.IgnoreCase);
         static readonly Regex COMPARISON = new Regex(@"^ *(?<column>\w+) = (?:'(?<text>[^']*)'|(?<parameter>\?)) *$");
         readonly OleDbConnection connection;
+        OleDbDataReader reader;
         int bound;
 
         public OleDbCommand(OleDbConnection connection)
@@ -33,9 +34,13 @@ namespace System.Data.OleDb
 
         public OleDbParameterCollection Parameters { get; private set; }
 
+        /// <summary>
+        /// As System.Data.OleDb does, refuses to run while this command's previous reader is still open.
+        /// </summary>
         public OleDbDataReader ExecuteReader()
         {
-            return new OleDbDataReader(Select());
+            if (reader != null && !reader.IsClosed) throw new InvalidOperationException("There is already an open DataReader associated with this Command which must be closed first.");
+            return reader = new OleDbDataReader(Select());
         }
 
         /// <summary>

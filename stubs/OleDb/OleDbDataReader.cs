@@ -21,8 +21,11 @@ namespace System.Data.OleDb
             get { return rows.Rows[row][name]; }
         }
 
+        public bool IsClosed { get; private set; }
+
         public void Close()
         {
+            IsClosed = true;
         }
     }
 }
