@@ -146,9 +146,9 @@ namespace Simpler.Tenpin.Integration.ComScore
                 // one source.
                 leagues.Clear();
                 // Fallback: each subfolder of the data path is treated as a league code.
-                foreach (var _x in Directory.EnumerateDirectories(DBFPATH))
+                foreach (var folder in Directory.EnumerateDirectories(DBFPATH))
                 {
-                    string dcode = new DirectoryInfo(_x).Name;
+                    string dcode = new DirectoryInfo(folder).Name;
                     leagues.Add(new LeagueDetail { Code = dcode, Name = dcode, Weeks = new List<WeekDetail>(), Teams = new List<TeamDetail>() });
                 }
             }
@@ -189,8 +189,8 @@ namespace Simpler.Tenpin.Integration.ComScore
         /// </summary>
         private void PrepFrameData()
         {
-            string LUID = "FRAMES";
-            string dest = String.Format(@"{0}\{1}", WORKSPACE, LUID);
+            string folder = "FRAMES";
+            string dest = String.Format(@"{0}\{1}", WORKSPACE, folder);
             if (Directory.Exists(dest))
             {
                 Directory.Delete(dest, true);
@@ -219,20 +219,20 @@ namespace Simpler.Tenpin.Integration.ComScore
 
             this.FRAMETABLE = new DataTable();
             var lda = new OleDbDataAdapter();
-            foreach (var _x in Directory.GetFiles(dest))
+            foreach (var file in Directory.GetFiles(dest))
             {
                 try
                 {
-                    var fi = new FileInfo(_x);
+                    var fi = new FileInfo(file);
                     using (var ldConn = new OleDbConnection(string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0};Extended Properties=\"dBASE {1}\"", dest, DBASE)))
                     {
-                        var leaguecode = fi.Name.ToUpper().Replace("FRAME", "").Replace(".DBF", "");
+                        var day = fi.Name.ToUpper().Replace("FRAME", "").Replace(".DBF", "");
                         ldConn.Open();
                         var ldCmd = ldConn.CreateCommand();
                         // Every row is tagged with its source file (DAY) and a ROWN placeholder.
                         // All files are appended into one DataTable, so the columns from different
                         // files are merged.
-                        ldCmd.CommandText = string.Format("SELECT *, '{0}' as [DAY], 0 as ROWN FROM {1}", leaguecode, fi.Name.ToLower().Replace(".dbf", ""));
+                        ldCmd.CommandText = string.Format("SELECT *, '{0}' as [DAY], 0 as ROWN FROM {1}", day, fi.Name.ToLower().Replace(".dbf", ""));
                         lda.SelectCommand = ldCmd;
                         lda.Fill(FRAMETABLE);
                     }
@@ -248,22 +248,22 @@ namespace Simpler.Tenpin.Integration.ComScore
 
             // ROWN restarts at 1 whenever DAY changes. This relies on the rows of each file being
             // contiguous, which holds because each file is filled in one pass.
-            foreach (var _r in this.FRAMETABLE.Rows.Cast<DataRow>())
+            foreach (var row in this.FRAMETABLE.Rows.Cast<DataRow>())
             {
-                if (dayRow != _r.Field<string>("DAY"))
+                if (dayRow != row.Field<string>("DAY"))
                 {
                     rn = 1;
-                    dayRow = _r.Field<string>("DAY");
+                    dayRow = row.Field<string>("DAY");
                 }
-                _r.SetField<int>("ROWN", rn);
+                row.SetField<int>("ROWN", rn);
                 rn++;
             }
 
 
 
 
-            LUID = "FRAMEINDEXER";
-            dest = String.Format(@"{0}\{1}", WORKSPACE, LUID);
+            folder = "FRAMEINDEXER";
+            dest = String.Format(@"{0}\{1}", WORKSPACE, folder);
             if (Directory.Exists(dest))
             {
                 Directory.Delete(dest, true);
@@ -282,17 +282,17 @@ namespace Simpler.Tenpin.Integration.ComScore
 
             this.FRAMEINDEXER = new DataTable();
             lda = new OleDbDataAdapter();
-            foreach (var _x in Directory.GetFiles(dest))
+            foreach (var file in Directory.GetFiles(dest))
             {
                 try
                 {
-                    var fi = new FileInfo(_x);
+                    var fi = new FileInfo(file);
                     using (var ldConn = new OleDbConnection(string.Format("Provider=Microsoft.Jet.OLEDB.4.0;Data Source={0};Extended Properties=\"dBASE {1}\"", dest, DBASE)))
                     {
-                        var leaguecode = fi.Name.ToUpper().Replace("FRAME", "").Replace(".DBF", "");
+                        var day = fi.Name.ToUpper().Replace("FRAME", "").Replace(".DBF", "");
                         ldConn.Open();
                         var ldCmd = ldConn.CreateCommand();
-                        ldCmd.CommandText = string.Format("SELECT *, '{0}' as [DAY], 0 as ROWN FROM {1}", leaguecode, fi.Name.ToLower().Replace(".dbf", ""));
+                        ldCmd.CommandText = string.Format("SELECT *, '{0}' as [DAY], 0 as ROWN FROM {1}", day, fi.Name.ToLower().Replace(".dbf", ""));
                         lda.SelectCommand = ldCmd;
                         lda.Fill(FRAMEINDEXER);
                     }
@@ -306,14 +306,14 @@ namespace Simpler.Tenpin.Integration.ComScore
             dayRow = "";
             rn = 1;
 
-            foreach (var _r in this.FRAMEINDEXER.Rows.Cast<DataRow>())
+            foreach (var row in this.FRAMEINDEXER.Rows.Cast<DataRow>())
             {
-                if (dayRow != _r.Field<string>("DAY"))
+                if (dayRow != row.Field<string>("DAY"))
                 {
                     rn = 1;
-                    dayRow = _r.Field<string>("DAY");
+                    dayRow = row.Field<string>("DAY");
                 }
-                _r.SetField<int>("ROWN", rn);
+                row.SetField<int>("ROWN", rn);
                 rn++;
             }
         }
@@ -512,7 +512,7 @@ namespace Simpler.Tenpin.Integration.ComScore
         /// </summary>
         private Dictionary<int, GameData> GetFrames(string league, int team, int bowler, int week)
         {
-            var leagueDetail = new Dictionary<int, GameData>();
+            var gameData = new Dictionary<int, GameData>();
             // Keys run on across all matching index rows.
             var g = 1;
 
@@ -532,12 +532,12 @@ namespace Simpler.Tenpin.Integration.ComScore
 
                 foreach (var gm in games)
                 {
-                    leagueDetail.Add(g, new GameData());
+                    gameData.Add(g, new GameData());
                     g++;
                 }
             }
 
-            return leagueDetail;
+            return gameData;
         }
 
         /// <summary>
@@ -550,9 +550,9 @@ namespace Simpler.Tenpin.Integration.ComScore
             var cleaned = data.Trim();
             // pos is 1-based. A position past the end scores 0.
             if (cleaned.Length < pos) return 0;
-            var _x = cleaned.Substring(pos - 1, 1);
-            if (_x == "/") _x = (10 - GetFrameCount(data, (pos - 1))).ToString();
-            switch (_x)
+            var shot = cleaned.Substring(pos - 1, 1);
+            if (shot == "/") shot = (10 - GetFrameCount(data, (pos - 1))).ToString();
+            switch (shot)
             {
                 case "-":
                     return 0;
@@ -679,8 +679,8 @@ namespace Simpler.Tenpin.Integration.ComScore
         {
             var cleaned = data.Trim();
             if (cleaned.Length < pos) return 0;
-            var _x = cleaned.Substring(pos - 1, 1);
-            switch (_x)
+            var shot = cleaned.Substring(pos - 1, 1);
+            switch (shot)
             {
                 case "-":
                     return 0;
