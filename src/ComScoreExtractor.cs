@@ -338,7 +338,7 @@ namespace Simpler.Tenpin.Integration.ComScore
 
             // Throws DirectoryNotFoundException when no folder exists for the code.
             var files = Directory.GetFiles(DBFPATH + "\\" + uid);
-            if (!(files.Length >= 4)) throw new ArgumentException("League not found: " + uid);
+            if (files.Length < 4) throw new ArgumentException("League not found: " + uid);
 
             foreach (var file in files)
             {

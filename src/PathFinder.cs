@@ -18,7 +18,6 @@ namespace Simpler.Tenpin.Integration.ComScore
 
         static PathFinder()
         {
-            MasterDbf = string.Empty;
             MasterDbf = @"\\comscore\bowldbf";
             // Later candidates are tried only when the earlier folder does not exist, so the first
             // existing one wins.

@@ -132,7 +132,7 @@ namespace Simpler.Tenpin.Integration.ComScore
             string sex = bowler.Gender == Gender.Male ? "M" : bowler.Gender == Gender.Female ? "F" : "X";
             string phone = string.Format(phoneFormat, sex, bowler.TeamId, bowler.SeedOrPosition);
             // A missing average is stored as 0 in both AVERAGE and CARRYAVE.
-            var average = bowler.Average.HasValue ? bowler.Average.GetValueOrDefault() : 0;
+            var average = bowler.Average ?? 0;
 
             OleDbCommand cmd = conn.CreateCommand();
             cmd.CommandText = "UPDATE BOWLERS SET SURNAME = ?, CHRISTIAN = ?, COMMON = ?, JOINDATE = ?, SEX = ?, CARRYGAMES = ?, AVERAGE = ?, CARRYAVE = ?, ADDRESS3 = ? WHERE PHONE = ?";
